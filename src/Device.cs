@@ -59,7 +59,7 @@ namespace EldeTor
             Orientation = false;
             Inverse = false;
             ScreenSizeX = 132; 
-            ScreenSizeY = 22;
+            ScreenSizeY = 32;
             Data = new byte[DATA_MAX_SIZE];
             Key = HW_NO_KEY;
             TimeOut = 20;//sec.
