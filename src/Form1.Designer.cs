@@ -34,6 +34,7 @@ namespace EldeTor
             comboBoxPort.SetBounds(12, 16, 160, 21);
             buttonConnect = new Button();
             buttonConnect.SetBounds(180, 8, 40, 40);
+            buttonConnect.Click += new EventHandler(buttonConnect_Click);
             pictureBoxRXD = new PictureBox();
             pictureBoxRXD.SetBounds(230, 20, 16, 16);
             pictureBoxTXD = new PictureBox();
@@ -60,6 +61,8 @@ namespace EldeTor
             labelStatus.SetBounds(12, 316, 396, 20);
             timer1 = new Timer(components);
             timer1.Interval = 50;
+            timer1.Tick += new EventHandler(timer1_Tick);
+            timer1.Enabled = true;
             Controls.AddRange(new Control[] { comboBoxPort, buttonConnect, pictureBoxRXD, pictureBoxTXD, pictureBoxScreen, richTextBox1, labelStatus });
             Controls.AddRange(lamps);
             Controls.AddRange(keys);
