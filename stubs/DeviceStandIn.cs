@@ -1,7 +1,5 @@
-// Stand-in for the device that EldeTor mirrors: it reads 'K' frames on standard input and
-// writes screen, outputs and text frames on standard output (see the protocol in README.md).
-// A 132x32 screen with an 8x8 cursor cell (16 columns x 4 rows) and a level from 0 to 3.
-// Build: mcs -out:stubs/DeviceStandIn.exe stubs/DeviceStandIn.cs
+// Stand-in for the device that EldeTor mirrors: 'K' frames in on standard input, frames out on
+// standard output (README.md). An 8x8 cursor cell (16 columns x 4 rows), a level from 0 to 3.
 using System;
 using System.IO;
 using System.Text;
@@ -44,27 +42,17 @@ class DeviceStandIn
         }
     }
 
-    static Boolean Read(Stream input, byte[] buf, Int32 count)
-    {
-        for (Int32 done = 0, n; done < count; done += n)
-            if ((n = input.Read(buf, done, count - done)) <= 0)
-                return false;
-        return true;
-    }
-
     static void Main()
     {
         new Thread(() => { while (true) { SendState(); Thread.Sleep(1000); } }) { IsBackground = true }.Start();
-        Stream input = Console.OpenStandardInput();
-        byte[] head = new byte[4];
-        while (Read(input, head, 1))
+        BinaryReader input = new BinaryReader(Console.OpenStandardInput());
+        while (true)
         {
-            if (head[0] != 0xAA || !Read(input, head, 3))
+            if (input.ReadByte() != 0xAA)//EndOfStreamException ends the stand-in with its input
                 continue;
-            byte[] payload = new byte[head[1] | (head[2] << 8)];
-            if (!Read(input, payload, payload.Length))
-                break;
-            if (head[0] != 'K' || payload.Length != 2)
+            byte type = input.ReadByte();
+            byte[] payload = input.ReadBytes(input.ReadUInt16());
+            if (type != 'K' || payload.Length != 2)
                 continue;
             lock (output)
             {

@@ -1,8 +1,6 @@
-/* Stand-in for a serial port's modem lines, preloaded with LD_PRELOAD when EldeTor runs on a
- * pseudo-terminal. Mono's SerialPort.Open() sets DTR and RTS through TIOCMGET/TIOCMSET, which
- * a pty refuses with ENOTTY. Every ioctl goes to the real one; where a modem-line request fails
- * with ENOTTY, this answers success (TIOCMGET reports CTS, DSR and CD).
- * Build: gcc -shared -fPIC -o stubs/ptyshim.so stubs/ptyshim.c -ldl */
+/* Stand-in for a serial port's modem lines, preloaded (LD_PRELOAD) when EldeTor runs on a pty:
+ * Mono's SerialPort.Open() sets DTR and RTS, which a pty refuses with ENOTTY. Such a refusal of
+ * a TIOCM* request becomes success here, and TIOCMGET reports CTS, DSR and CD. */
 #define _GNU_SOURCE
 #include <dlfcn.h>
 #include <errno.h>
