@@ -1,8 +1,10 @@
 using System;
 using System.Drawing;
 using System.IO.Ports;
+using System.Text;
 using System.Threading;
 using System.Windows.Forms;
+using EldeTor.Properties;
 
 namespace EldeTor
 {
@@ -18,22 +20,38 @@ namespace EldeTor
         internal SerialPort port;//null while disconnected
         internal Thread RxThread, TxThread;
         private volatile Boolean RxStatus;//set by the RX thread when bytes came in
+        internal DateTime LastFrame;
+        private Boolean NoAnswer;//the time-out has reset the device
         //-----------------------
         public Form1(string[] args)
         {
             InitializeComponent();
-            Icon = Properties.Resources.EldeTor;
+            Icon = Resources.EldeTor;
             comboBoxPort.Items.AddRange(SerialPort.GetPortNames());
             if (args.Length > 0)
             {
                 comboBoxPort.Items.Add(args[0]);
                 comboBoxPort.Text = args[0];
             }
-            buttonConnect.Image = Properties.Resources.Connect;
-            pictureBoxRXD.Image = Properties.Resources.iRXD_off;
-            pictureBoxTXD.Image = Properties.Resources.iTXD_off;
-            pictureBoxScreen.Size = new Size(device.ScreenSizeX * device.SCREEN_ZOOM_X, device.ScreenSizeY * device.SCREEN_ZOOM_Y);
-            richTextBox1.Visible = device.ShowRichBox;
+            buttonConnect.Image = Resources.Connect;
+            UInt32[] keyMasks = { device.HW_KEY_OK, device.HW_KEY_ESC, device.HW_KEY_UP, device.HW_KEY_DOWN, device.HW_KEY_LEFT,
+                device.HW_KEY_RIGHT, device.HW_KEY_PLUS, device.HW_KEY_MINUS, device.HW_KEY_MENU };
+            for (Int32 i = 0; i < keys.Length; i++)
+            {
+                UInt32 mask = keyMasks[i];
+                keys[i].MouseDown += (s, e) => SendKey(device.Key | mask);
+                keys[i].MouseUp += (s, e) => SendKey(device.Key & ~mask);
+            }
+            device.Refresh = true;
+            Step();
+        }
+        //-----------------------
+        private void SendKey(UInt32 key)//queues a 'K' frame while connected
+        {
+            device.Key = key;
+            if (port != null)
+                foreach (byte b in new byte[] { 0xAA, (byte)'K', 2, 0, (byte)key, (byte)(key >> 8) })
+                    TX.Add(b);
         }
         //-----------------------
         private void buttonConnect_Click(object sender, EventArgs e)
@@ -43,8 +61,10 @@ namespace EldeTor
                 COM_Theards_Enable = false;
                 RxThread.Join();//the RX thread waits for the TX thread and closes the port
                 port = null;
+                NoAnswer = false;
                 device.InitDevice();
-                buttonConnect.Image = Properties.Resources.Connect;
+                device.Refresh = true;
+                buttonConnect.Image = Resources.Connect;
                 labelStatus.Text = "Disconnected";
                 return;
             }
@@ -61,12 +81,13 @@ namespace EldeTor
                 return;
             }
             COM_Theards_Enable = true;
+            LastFrame = DateTime.Now;
             SerialPort p = port;
             TxThread = new Thread(() => TxLoop(p));
             RxThread = new Thread(() => RxLoop(p));
             TxThread.Start();
             RxThread.Start();
-            buttonConnect.Image = Properties.Resources.Disconnect;
+            buttonConnect.Image = Resources.Disconnect;
             labelStatus.Text = "Connected to " + p.PortName;
         }
         //-----------------------
@@ -112,8 +133,8 @@ namespace EldeTor
         //-----------------------
         internal void Step()//one timer tick: RXD/TXD lamps, then the whole frames in RX
         {
-            pictureBoxRXD.Image = port == null ? Properties.Resources.iRXD_off : RxStatus ? Properties.Resources.iRXD_red : Properties.Resources.iRXD_black;
-            pictureBoxTXD.Image = port == null ? Properties.Resources.iTXD_off : TX.status ? Properties.Resources.iTXD_red : Properties.Resources.iTXD_black;
+            pictureBoxRXD.Image = port == null ? Resources.iRXD_off : RxStatus ? Resources.iRXD_red : Resources.iRXD_black;
+            pictureBoxTXD.Image = port == null ? Resources.iTXD_off : TX.status ? Resources.iTXD_red : Resources.iTXD_black;
             RxStatus = TX.status = false;
             while (RX.GetSize() > 0)
             {
@@ -137,7 +158,71 @@ namespace EldeTor
                 for (Int32 i = 0; i < length; i++)
                     payload[i] = RX.Get(4 + i);
                 RX.Erase(4 + length);
+                LastFrame = DateTime.Now;
+                if (NoAnswer)
+                {
+                    NoAnswer = false;
+                    labelStatus.Text = "Connected to " + port.PortName;
+                }
+                if (type == 'S')
+                {
+                    device.Orientation = (payload[0] & 1) != 0;
+                    device.Inverse = (payload[0] & 2) != 0;
+                    device.ScreenSizeX = payload[1];
+                    device.ScreenSizeY = payload[2];
+                    device.DataSize = (UInt32)(length - 3);
+                    Array.Copy(payload, 3, device.Data, 0, length - 3);
+                    device.Refresh = true;
+                }
+                else if (type == 'O')
+                {
+                    device.Out = (UInt32)(payload[0] | (payload[1] << 8));
+                    device.Refresh = true;//BACKLIGHT
+                }
+                else
+                {
+                    device.ShowRichBox = true;
+                    richTextBox1.AppendText(Encoding.ASCII.GetString(payload));
+                }
             }
+            if (port != null && !NoAnswer && (DateTime.Now - LastFrame).TotalSeconds > device.TimeOut)
+            {
+                NoAnswer = true;
+                device.InitDevice();
+                device.Refresh = true;
+                labelStatus.Text = "No answer from the device";
+            }
+            if (device.Refresh)
+                DrawScreen();
+            richTextBox1.Visible = device.ShowRichBox;
+            UInt32[] masks = { device.LED_RED, device.LED_YELLOW, device.LED_GREEN, device.HEATING, device.SPEAKER };
+            Color[] colors = { Color.Red, Color.Yellow, Color.Lime, Color.Orange, Color.DeepSkyBlue };
+            for (Int32 i = 0; i < lamps.Length; i++)
+                lamps[i].BackColor = (device.Out & masks[i]) != 0 ? colors[i] : Color.DimGray;
+        }
+        //-----------------------
+        private void DrawScreen()//pixel (x, y) is bit y % 8 of Data[x + (y / 8) * ScreenSizeX]
+        {
+            Int32 w = device.ScreenSizeX, h = device.ScreenSizeY, zx = device.SCREEN_ZOOM_X, zy = device.SCREEN_ZOOM_Y;
+            Color back = (device.Out & device.BACKLIGHT) != 0 ? Color.GreenYellow : Color.Gray;
+            Bitmap bmp = new Bitmap(w * zx, h * zy);
+            using (Graphics g = Graphics.FromImage(bmp))
+            using (Brush dot = new SolidBrush(device.Inverse ? back : Color.Black))
+            {
+                g.Clear(device.Inverse ? Color.Black : back);
+                for (Int32 y = 0; y < h; y++)
+                    for (Int32 x = 0; x < w; x++)
+                    {
+                        Int32 i = x + (y / 8) * w;
+                        if (i < device.DataSize && ((device.Data[i] >> (y % 8)) & 1) != 0)
+                            g.FillRectangle(dot, x * zx, y * zy, zx, zy);
+                    }
+            }
+            if (device.Orientation)
+                bmp.RotateFlip(RotateFlipType.Rotate180FlipNone);
+            pictureBoxScreen.Size = bmp.Size;
+            pictureBoxScreen.Image = bmp;
+            device.Refresh = false;
         }
     }//end of class
 }//end of namespace
