@@ -131,7 +131,7 @@ namespace EldeTor
             Step();
         }
         //-----------------------
-        internal void Step()//one timer tick: RXD/TXD lamps, then the whole frames in RX
+        internal void Step()//one timer tick: RXD/TXD lamps, the whole frames in RX, the time-out, the mirror
         {
             pictureBoxRXD.Image = port == null ? Resources.iRXD_off : RxStatus ? Resources.iRXD_red : Resources.iRXD_black;
             pictureBoxTXD.Image = port == null ? Resources.iTXD_off : TX.status ? Resources.iTXD_red : Resources.iTXD_black;
