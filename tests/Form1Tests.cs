@@ -15,6 +15,7 @@ namespace EldeTor.Tests
         //a socat pty pair, the test's null-modem cable: Form1 takes the first end, the test the other
         private static Process Cable(String a, String b)
         {
+            File.Delete(b);//a link that a killed socat left
             Process socat = Process.Start("socat", "pty,raw,echo=0,link=" + a + " pty,raw,echo=0,link=" + b);
             for (Int32 i = 0; i < 100 && !File.Exists(b); i++)
                 Thread.Sleep(50);
