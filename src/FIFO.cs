@@ -42,7 +42,7 @@ namespace EldeTor
         //-----------------------
         public byte Get(int i)   //get value of cell
         {
-            if (i > GetSize())
+            if (i >= GetSize())
                 return 0;
             Int32 k = (R + i) % Size;
             return (BUF[k]);
@@ -72,8 +72,8 @@ namespace EldeTor
         //-----------------------
         public Int32 GetFreeBufferSize()//get free cell numbers
         {
-            if (R > W) return (R - W);
-            else return (Size - W + R);
+            if (R > W) return (R - W - 1);
+            else return (Size - W + R - 1);
         }
     }//end of class
 }//end of namespace

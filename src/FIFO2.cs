@@ -63,7 +63,7 @@ namespace EldeTor
         //-----------------------
         public byte Get(int i)//get value of cell
         {
-            if (i > GetSize())
+            if (i >= GetSize())
                 return 0;
             Int32 k = (R + i) % Size;
             return (BUF[k]);
