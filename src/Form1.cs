@@ -13,7 +13,7 @@ namespace EldeTor
     /// </summary>
     public partial class Form1 : Form
     {
-        public static Boolean COM_Theards_Enable;
+        public static Boolean COM_Threads_Enable;
         internal Device device = new Device();
         internal FIFO RX = new FIFO(4 * (Int32)Device.DATA_MAX_SIZE);//RX thread -> window
         internal FIFO2 TX = new FIFO2(1024);//window -> TX thread
@@ -58,7 +58,7 @@ namespace EldeTor
         {
             if (port != null)
             {
-                COM_Theards_Enable = false;
+                COM_Threads_Enable = false;
                 RxThread.Join();//the RX thread waits for the TX thread and closes the port
                 port = null;
                 NoAnswer = false;
@@ -80,7 +80,7 @@ namespace EldeTor
                 labelStatus.Text = ex.Message;
                 return;
             }
-            COM_Theards_Enable = true;
+            COM_Threads_Enable = true;
             LastFrame = DateTime.Now;
             SerialPort p = port;
             TxThread = new Thread(() => TxLoop(p));
@@ -94,7 +94,7 @@ namespace EldeTor
         private void RxLoop(SerialPort p)
         {
             byte[] buf = new byte[256];
-            while (COM_Theards_Enable)
+            while (COM_Threads_Enable)
             {
                 try
                 {
@@ -111,7 +111,7 @@ namespace EldeTor
         //-----------------------
         private void TxLoop(SerialPort p)
         {
-            while (COM_Theards_Enable)
+            while (COM_Threads_Enable)
             {
                 if (TX.GetSize() > 0)
                 {

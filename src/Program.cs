@@ -16,7 +16,7 @@ namespace EldeTor
             Application.Run(new Form1(args));
             // Application.Run blocks until the main form closes, so this flag clears only after
             // the window is gone.
-            Form1.COM_Theards_Enable = false; 
+            Form1.COM_Threads_Enable = false; 
         }// end of main
     }//end of class
 }//end of namespace

@@ -69,7 +69,7 @@ namespace EldeTor.Tests
                     sent[i] = (byte)other.ReadByte();
                 Assert.Equal(new byte[] { 0xAA, 0x4B, 2, 0, 0, 1, 0xAA, 0x4B, 2, 0, 0, 0 }, sent);
                 form.buttonConnect.PerformClick();
-                Assert.False(Form1.COM_Theards_Enable || form.RxThread.IsAlive || form.TxThread.IsAlive);
+                Assert.False(Form1.COM_Threads_Enable || form.RxThread.IsAlive || form.TxThread.IsAlive);
                 Mouse(form.keys[0], "OnMouseDown");
                 Assert.Equal(0, form.TX.GetSize());//nothing is queued while disconnected
                 socat.Kill();
@@ -84,7 +84,7 @@ namespace EldeTor.Tests
                 {
                     Assert.NotEqual("", form.labelStatus.Text);
                     Assert.Null(form.port);
-                    Assert.False(Form1.COM_Theards_Enable);
+                    Assert.False(Form1.COM_Threads_Enable);
                 }
         }
 
