@@ -44,8 +44,7 @@ namespace EldeTor
         {
             if (i >= GetSize())
                 return 0;
-            Int32 k = (R + i) % Size;
-            return (BUF[k]);
+            return (BUF[(R + i) % Size]);
         }
         //-----------------------
         public void Erase()//delete 1 cell

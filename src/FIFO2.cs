@@ -65,8 +65,7 @@ namespace EldeTor
         {
             if (i >= GetSize())
                 return 0;
-            Int32 k = (R + i) % Size;
-            return (BUF[k]);
+            return (BUF[(R + i) % Size]);
         }
         //-----------------------
         public Int32 GetSize()//get number of processed cell
